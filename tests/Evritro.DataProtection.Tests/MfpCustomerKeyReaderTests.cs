@@ -1,4 +1,5 @@
 using Exception = System.Exception;
+using IDisposable = System.IDisposable;
 using InvalidOperationException = System.InvalidOperationException;
 using File = System.IO.File;
 using MemoryStream = System.IO.MemoryStream;
@@ -12,12 +13,17 @@ using Xunit;
 namespace Evritro.DataProtection.Tests;
 #pragma warning restore IDE0130 // Namespace does not match folder structure
 
-public class MfpCustomerKeyReaderTests
+public class MfpCustomerKeyReaderTests : IDisposable
 {
     public MfpCustomerKeyReaderTests()
     {
         TestKeys.SetScope(null);
     } // Constructor
+
+    public void Dispose()
+    {
+        TestKeys.DeleteFiles();
+    }
 
     [Fact]
     public async Task Read_GivesTheRecordOfTheProtectedFile()

@@ -2,6 +2,7 @@ using Convert = System.Convert;
 using Environment = System.Environment;
 using File = System.IO.File;
 using Path = System.IO.Path;
+using System.Collections.Generic;
 using Encoding = System.Text.Encoding;
 using DataProtectionScope = System.Security.Cryptography.DataProtectionScope;
 using ProtectedData = System.Security.Cryptography.ProtectedData;
@@ -25,6 +26,8 @@ internal static class TestKeys
 
     internal static readonly byte[] Entropy = { 0x00, 0x00, 0x00, 0x00, 0x00 };
 
+    private static readonly List<string> WrittenFiles = new();
+
     internal static string NewPrivateXml()
     {
         using (var rsa = new RSACryptoServiceProvider(1024))
@@ -47,7 +50,14 @@ internal static class TestKeys
     {
         var path = Path.GetTempFileName();
         File.WriteAllText(path, content);
+        WrittenFiles.Add(path);
         return path;
+    }
+
+    internal static void DeleteFiles()
+    {
+        WrittenFiles.ForEach(File.Delete);
+        WrittenFiles.Clear();
     }
 
     internal static MfpCustomerKey Key(string privateXml = null)
